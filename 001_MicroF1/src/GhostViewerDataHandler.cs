@@ -363,9 +363,9 @@ public class GhostViewerDataHandler : MonoBehaviour
          }
       }
 
-      // The count excludes the end frame index itself, so the frame at the end index is not
-      // copied. The last copied slot is the one overwritten with the sampled end frame.
-      List<GhostFrameData> trimmedFrames = m_focussedGhost.GhostFrames.GetRange(ghostIndexStart, ghostIndexEnd - ghostIndexStart);
+      // The count includes the end frame index itself, so the bracketing frame at the end index
+      // is copied and is the slot overwritten with the sampled end frame.
+      List<GhostFrameData> trimmedFrames = m_focussedGhost.GhostFrames.GetRange(ghostIndexStart, ghostIndexEnd - ghostIndexStart + 1);
       trimmedFrames[0] = startFrame;
       trimmedFrames[trimmedFrames.Count - 1] = endFrame;
 
@@ -725,8 +725,8 @@ public class GhostViewerDataHandler : MonoBehaviour
                GUILayout.BeginHorizontal();
                {
                   GUILayout.BeginVertical();
-                  // SSIDs are taken two at a time. The second one is appended with no separator
-                  // from the first.
+                  // SSIDs are taken two at a time. The second one is appended after a ", "
+                  // separator.
                   for (int i = 0; i < meta.CompetitorSSIDs.Length; i += 2)
                   {
                      GUILayout.BeginHorizontal();
@@ -734,7 +734,7 @@ public class GhostViewerDataHandler : MonoBehaviour
                      metadata += string.Format("\n{0}", meta.CompetitorSSIDs[i].ToString());
                      if (i + 1 < meta.CompetitorSSIDs.Length)
                      {
-                        metadata += meta.CompetitorSSIDs[i + 1].ToString();
+                        metadata += ", " + meta.CompetitorSSIDs[i + 1].ToString();
                      }
 
                      GUILayout.EndHorizontal();

@@ -407,7 +407,7 @@ namespace IxneFen.Facebook
 	                {
 						if(error == null && response != null && response.ContainsKey("error"))
 						{
-							var err = response["error"] as Hashtable;
+							var err = response["error"] as Dictionary<string, object>;
 							var dictionary = err.toDictionary();
 							foreach(var item in dictionary)
 								DebugUtils.LogDebug("Key : "+ item.Key + ", Value : "+ item.Value);
@@ -576,7 +576,8 @@ namespace IxneFen.Facebook
 		#region conversion
 		
 		/// <summary>
-		/// Rebuilds m_friends from the "data" array of the graph reply. An error or null reply
+		/// Rebuilds m_friends from the "data" list of the graph reply, decoded as Dictionary<string, object>
+		/// and List<object> like the other graph replies. An error or null reply
 		/// leaves the list untouched. m_friends must be assigned through Friends before this runs,
 		/// since Clear is called on it.
 		/// </summary>
@@ -588,14 +589,14 @@ namespace IxneFen.Facebook
 				return;
 			}
 			
-			Hashtable table = obj as Hashtable;
+			Dictionary<string, object> table = obj as Dictionary<string, object>;
 			if(table != null)
 			{
-				ArrayList results = table["data"] as ArrayList;
+				List<object> results = table.GetValueOrDefault("data") as List<object>;
 				if(results != null)
 				{
 					m_friends.Clear();
-					foreach(Hashtable h in results)
+					foreach(Dictionary<string, object> h in results)
 					{
 						FacebookFriend f = new FacebookFriend();
 						f.Id = h.ContainsKey("id") ? h["id"].ToString() : string.Empty;
@@ -606,12 +607,12 @@ namespace IxneFen.Facebook
 						
 						if(h.ContainsKey("picture"))
 						{
-							var data = h["picture"] as Hashtable;
+							var data = h["picture"] as Dictionary<string, object>;
 							if(data != null)
 							{
 								// The picture field nests as picture.data.url. A missing level
 								// leaves PictureUrl null.
-								data = data["data"] as Hashtable;
+								data = data.GetValueOrDefault("data") as Dictionary<string, object>;
 								if(data != null)
 								{
 									f.PictureUrl = data.ContainsKey("url") ? data["url"].ToString() : string.Empty;

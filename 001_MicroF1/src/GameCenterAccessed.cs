@@ -1,0 +1,7 @@
+/// <summary>
+/// Analytics event: the player opened Game Center.
+/// </summary>
+public class GameCenterAccessed
+{
+	public string TotalStarsEarned;
+}

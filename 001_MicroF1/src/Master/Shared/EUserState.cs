@@ -1,0 +1,10 @@
+namespace Master.Shared
+{
+   public enum EUserState
+   {
+      None,
+      Loading,
+      Racing,
+      Finished
+   }
+}

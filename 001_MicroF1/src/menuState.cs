@@ -1,0 +1,5 @@
+public enum menuState
+{
+    OPTIONS,
+    CREDITS,
+}

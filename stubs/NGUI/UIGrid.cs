@@ -1,0 +1,41 @@
+// Stands in for NGUI's UIGrid: lays its active children out one cell apart, in child order.
+using UnityEngine;
+
+public class UIGrid : MonoBehaviour
+{
+    public enum Arrangement
+    {
+        Horizontal,
+        Vertical,
+    }
+
+    public Arrangement arrangement = Arrangement.Horizontal;
+    public float cellWidth = 200f;
+    public float cellHeight = 200f;
+    public bool repositionNow = false;
+
+    void Update()
+    {
+        if (repositionNow)
+        {
+            repositionNow = false;
+            Reposition();
+        }
+    }
+
+    public void Reposition()
+    {
+        int cell = 0;
+        for (int i = 0; i < transform.childCount; i++)
+        {
+            Transform child = transform.GetChild(i);
+            if (child.gameObject.activeSelf)
+            {
+                float z = child.localPosition.z;
+                child.localPosition = arrangement == Arrangement.Horizontal ?
+                    new Vector3(cellWidth * cell, 0f, z) : new Vector3(0f, -cellHeight * cell, z);
+                cell++;
+            }
+        }
+    }
+}
