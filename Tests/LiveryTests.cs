@@ -88,12 +88,12 @@ public class LiveryTests
     }
 
     [Fact]
-    public void BuilderCallsDoNotRunIntoEachOther()
+    public async Task BuilderCallsDoNotRunIntoEachOther()
     {
         Host.NewScene();
         GarbageFreeStringBuilder.Format("First {0}", 1);
         Assert.Equal("Second 2", GarbageFreeStringBuilder.Format("Second {0}", 2));
         // A new thread starts with no builder of its own.
-        Assert.Equal("Thread 3", Task.Run(() => GarbageFreeStringBuilder.Format("Thread {0}", 3)).Result);
+        Assert.Equal("Thread 3", await Task.Run(() => GarbageFreeStringBuilder.Format("Thread {0}", 3)));
     }
 }
