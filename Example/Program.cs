@@ -142,6 +142,7 @@ static class Program
             Host.Frames(10);
             Console.WriteLine("After " + Time.frameCount + " frames the rows are at y " + rows.localPosition.y.ToString("F1"));
         }
+        modal.SendMessage("OnTOSClicked");
         Host.PressKey(KeyCode.Escape);
         Host.Frame();
         Console.WriteLine("Back key: modal showing " + modal.activeSelf + ", menu state " + BackKeyEnums.m_menuState);
@@ -199,6 +200,11 @@ static class Program
         Host.Click("Fast-Forward");
         Host.Frame();
         Console.WriteLine("  " + Panel("Replay Speed"));
+        Host.Click("Next Ghost");
+        Host.Click("Draw Positions Line");
+        Host.Frames(3);
+        GhostViewerDataHandler.Ghost focussed = data.Ghosts.First(g => g.FocusIndicator != null && g.FocusIndicator.enabled);
+        Console.WriteLine("Focus on " + focussed.GhostMetaData.GamerTag + ", camera at " + UnityEngine.Object.FindObjectOfType<CarCamera>().transform.position + ", " + focussed.PositionPointRenderers.Count(r => r.enabled) + " position markers shown around " + Panel("Frame"));
 
         // A developer opens the trimming controls and saves 200 ms to 1200 ms to a temporary folder.
         data.ShowTrimmingGUI = true;

@@ -91,6 +91,8 @@ public class GhostViewerTests
       Host.Frames(5);
       Assert.Equal(20f, Car(0).position.z, 3);
       Assert.Contains("Clock Time : 0m 1s 0ms/0m 3s 0ms", Meta);
+      Click("Draw Positions Line", 3);
+      Assert.Equal(Enumerable.Range(4, 15), m_data.Ghosts[0].PositionPointRenderers.Select((r, i) => r.enabled ? i : -1).Where(i => i >= 0));
 
       string dir = Directory.CreateTempSubdirectory().FullName + "/";
       string file = Trim(dir, "1000", "200", "1200");

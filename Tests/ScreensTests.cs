@@ -76,6 +76,8 @@ public class ScreensTests
         Assert.Equal(new[] { "Alex Example", "Game Designer" }, new[] { labels[0].text, labels[1].text });
         Assert.Equal(40f, shown[0].transform.localPosition.y - shown[1].transform.localPosition.y, 3);
         Assert.Equal(10f, rows.localPosition.y, 3);
+        modal.SendMessage("OnTOSClicked");
+        Assert.Equal("OpenURL: http://terms.example/#privacy", Host.Log[^1]);
 
         List<float> heights = new List<float>();
         for (int i = 0; i < 40; i++)
