@@ -26,11 +26,16 @@ namespace UnityEngine
         /// <summary>Destroys every object and clears queued events, input, GUI state and Time.</summary>
         public static void NewScene()
         {
-            foreach (GameObject go in s_objects.ToList())
+            foreach (Component component in s_objects.SelectMany(go => go.m_components).ToList())
             {
-                if (go.transform.parent == null)
+                if (component.m_isOn)
                 {
-                    Destroy(go);
+                    component.m_isOn = false;
+                    Call(component, "OnDisable", null);
+                }
+                if (component.m_awoken)
+                {
+                    Call(component, "OnDestroy", null);
                 }
             }
             s_objects.Clear();
@@ -42,7 +47,6 @@ namespace UnityEngine
             GUILayout.s_slides.Clear();
             Texts = new List<string>();
             Time.timeScale = 1f;
-            Time.time = 0f;
             Time.deltaTime = 0f;
             Time.frameCount = 0;
         }
@@ -107,7 +111,6 @@ namespace UnityEngine
         public static void Frame(float deltaTime = 1f / 30f)
         {
             Time.deltaTime = deltaTime * Time.timeScale;
-            Time.time += Time.deltaTime;
             Time.realtimeSinceStartup += deltaTime;
             Time.frameCount++;
             Input.s_down.UnionWith(Input.s_pressed);
@@ -258,36 +261,6 @@ namespace UnityEngine
                     }
                 }
             });
-        }
-
-        internal static void Destroy(Object obj)
-        {
-            GameObject go = obj as GameObject;
-            Component single = obj as Component;
-            List<Component> dying = new List<Component>();
-            if (go != null)
-            {
-                Walk(go, child => dying.AddRange(child.m_components));
-                go.transform.SetParent(null, false);
-            }
-            else if (single != null)
-            {
-                dying.Add(single);
-                single.gameObject.m_components.Remove(single);
-            }
-            foreach (Component component in dying)
-            {
-                if (component.m_isOn)
-                {
-                    component.m_isOn = false;
-                    Call(component, "OnDisable", null);
-                }
-                if (component.m_awoken)
-                {
-                    Call(component, "OnDestroy", null);
-                }
-                s_objects.Remove(component.gameObject);
-            }
         }
 
         internal static void Send(IEnumerable<GameObject> targets, string methodName, object value, SendMessageOptions options)

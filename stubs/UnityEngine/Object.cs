@@ -41,11 +41,6 @@ namespace UnityEngine
         {
         }
 
-        public static void Destroy(Object obj)
-        {
-            Host.Destroy(obj);
-        }
-
         public override string ToString()
         {
             return name;

@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         public static float timeScale = 1f;
         public static float deltaTime { get; internal set; }
-        public static float time { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
         public static int frameCount { get; internal set; }
     }
@@ -106,14 +105,6 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) { Set(key, value); }
 
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
-
         public static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);
@@ -130,9 +121,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         None,
-        Escape,
-        Return,
-        Space
+        Escape
     }
 
     public static class Input
