@@ -27,7 +27,7 @@ public class FacebookTests
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		FacebookAndroid.Account = account;
 		GameObject go = Host.Create("Social");
-		Host.Set(Host.Add<Localization>(go), "languages", new[] { new TextAsset("TITLE = [PLAYER_NAME] set a record\nBODY = Beat it") });
+		Host.Set(Host.Add<Localization>(go), "languages", new[] { new TextAsset("TITLE = [PLAYER_NAME] set a record\nBODY = Beat [PLAYER_NAME]") });
 		IxneFen.Facebook.Facebook facebook = Host.Add<IxneFen.Facebook.Facebook>(go);
 		foreach (System.Type type in more) go.AddComponent(type);
 		Host.Activate(go);
@@ -82,10 +82,10 @@ public class FacebookTests
 		Host.Frame();
 		Assert.Equal(new[] { true, true, true, true }, results);
 		Assert.Equal(5, ada.Posts.Count);
-		Assert.Equal(("Ada set a record", "Beat it", "http://game"), (ada.Posts[0]["name"], ada.Posts[0]["description"], ada.Posts[0]["link"]));
+		Assert.Equal(("Ada set a record", "Beat Ada", "http://game"), (ada.Posts[0]["name"], ada.Posts[0]["description"], ada.Posts[0]["link"]));
 		Assert.Equal("7", ada.Posts[1]["to"]);
-		Assert.Equal(("Ada set a record", "Beat it"), (ada.Posts[2]["title"], ada.Posts[2]["message"]));
-		Assert.Equal("Beat it", ada.Posts[3]["message"]);
+		Assert.Equal(("Ada set a record", "Beat Ada"), (ada.Posts[2]["title"], ada.Posts[2]["message"]));
+		Assert.Equal("Beat Ada", ada.Posts[3]["message"]);
 		Assert.Equal("http://game", ada.Posts[4]["link"]);
 
 		facebook.Logout();
@@ -127,7 +127,8 @@ public class FacebookTests
 		Host.Frames(4);
 		Assert.Equal(new[] { true }, results);
 		Assert.True(facebook.IsLoggedIn);
-		Assert.Equal("Beat it", ada.Posts[0]["description"]);
+		Assert.Equal(("Ada set a record", "Beat Ada"), (ada.Posts[0]["name"], ada.Posts[0]["description"]));
+		Assert.Null(facebook.OnHasUserInfo);
 		Assert.Equal(("Facebook", "True", "lap", "2"), (shared.Method, shared.Result, shared.ShareID, shared.TotalBonusStars));
 		KeyValuePair<string, string> logged = FlurryPlugin.Events.FindLast(e => e.Key == "SocialShareEvent");
 		Assert.Contains("\"Method\":\"Facebook\"", logged.Value);

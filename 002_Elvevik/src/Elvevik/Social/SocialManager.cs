@@ -12,7 +12,8 @@ namespace Elvevik.Social
 		
 		/// <summary>
 		/// Logs in first when needed (a failed login is a failed share), then opens the feed
-		/// dialog. userData is handed back with the result.
+		/// dialog once the user's info is there, so [PLAYER_NAME] has the name. userData is
+		/// handed back with the result.
 		/// </summary>
 		public void Share(SocialMethod method, ShareData data, object userData)
 		{
@@ -29,10 +30,17 @@ namespace Elvevik.Social
 			}
 			else
 			{
+				Action openWithInfo = null;
+				openWithInfo = () =>
+				{
+					facebook.OnHasUserInfo -= openWithInfo;
+					open();
+				};
 				facebook.Login(loggedIn =>
 				{
-					if(loggedIn) open();
-					else done(false);
+					if(!loggedIn) done(false);
+					else if(facebook.HasUserInfo) open();
+					else facebook.OnHasUserInfo += openWithInfo;
 				});
 			}
 		}
