@@ -115,7 +115,6 @@ static class Program
         Transform rows = Host.Create("Rows", modal.transform).transform;
         GameObject gridObject = Host.Create("Grid", rows);
         UIGrid grid = Host.Add<UIGrid>(gridObject);
-        grid.arrangement = UIGrid.Arrangement.Vertical;
         grid.cellHeight = 40f;
         Host.Activate(rows.gameObject);
         Host.Activate(gridObject);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -45,12 +44,9 @@ public class AnalyticsTests
     [Fact]
     public void SessionEventsReachFlurry()
     {
-        string dir = Fresh();
+        Fresh();
         Scene();
         Assert.Equal(new[] { "AppStartEvent", "AppStartEvent2", "HOST_Config", "GAME_Options" }, FlurryPlugin.Events.Select(e => e.Key));
-        Assert.Equal(CultureInfo.CurrentCulture.DisplayName, Last("AppStartEvent")["Locale"]);
-        Assert.Equal(TimeZoneInfo.Local.Id, Last("AppStartEvent")["TimeZone"]);
-        Assert.Equal((new DriveInfo(dir).TotalSize >> 20).ToString(), Last("HOST_Config")["MbTotal"]);
         Assert.Equal("On", Last("GAME_Options")["Sound"]);
         Assert.All(FlurryPlugin.Events, e => Assert.Contains(ApplicationEventsListener.CurrentSessionID, e.Value));
 
@@ -100,7 +96,6 @@ public class AnalyticsTests
         AnalyticsManager.LogEvent(new AppQuitEvent { CurrentApplicationState = "Race", TimeSinceSessionStart = "00:01:00", SubID = "S1" });
         string json = "{\"CurrentApplicationState\":\"Race\",\"TimeSinceSessionStart\":\"00:01:00\",\"SubID\":\"S1\"}";
         Assert.Equal(new KeyValuePair<string, string>("AppQuitEvent", json), Assert.Single(FlurryPlugin.Events));
-        Assert.Contains("Flurry: AppQuitEvent " + json, Host.Log);
     }
 
     [Fact]

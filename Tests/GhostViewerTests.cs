@@ -95,13 +95,17 @@ public class GhostViewerTests
       Assert.Equal(Enumerable.Range(4, 15), m_data.Ghosts[0].PositionPointRenderers.Select((r, i) => r.enabled ? i : -1).Where(i => i >= 0));
 
       string dir = Directory.CreateTempSubdirectory().FullName + "/";
-      string file = Trim(dir, "1000", "200", "1200");
+      string file = Trim(dir, "1000", "250", "1250");
       Assert.Contains("Saved: " + file, Host.Texts);
       List<GhostFrameData> frames = Read(file, out GhostMetaData meta);
-      Assert.Equal(Enumerable.Range(0, 11).Select(i => i * 100), frames.Select(f => f.Time));
-      Assert.Equal(m_data.Ghosts[0].GhostFrames.Skip(3).Take(9).Select(f => f.PosZ), frames.Skip(1).Take(9).Select(f => f.PosZ));
+      List<GhostFrameData> src = m_data.Ghosts[0].GhostFrames;
+      Assert.Equal(new[] { 0, 50, 150, 250, 350, 450, 550, 650, 750, 850, 950, 1000 }, frames.Select(f => f.Time));
+      Assert.Equal((src[2].PosZ + src[3].PosZ) / 2, frames[0].PosZ, 4);
+      Assert.Equal((src[12].PosZ + src[13].PosZ) / 2, frames[11].PosZ, 4);
+      Assert.Equal(src.Skip(3).Take(10).Select(f => f.PosZ), frames.Skip(1).Take(10).Select(f => f.PosZ));
+      Assert.Equal(("GhostOne", 1001L, "1002,1003,1004"), (meta.GamerTag, meta.SSID, string.Join(",", meta.CompetitorSSIDs)));
 
-      GoTo("1200", "500");
+      GoTo("1250", "500");
       Click("Set Trim End");
       Click("Trim & Save");
       Assert.Contains("Trimmed recording is not long enough!", Host.Texts);
@@ -131,20 +135,6 @@ public class GhostViewerTests
       Assert.Equal(0f, Car(0).position.z);
       GoTo("40", "50");
       Assert.Equal(m_data.Ghosts[0].GhostFrames[1].PosZ, Car(0).position.z);
-   }
-
-   [Fact]
-   public void TrimRoundTripKeepsTheMetadataAndSamplesTheWindowEnds()
-   {
-      Scene();
-      string file = Trim(Directory.CreateTempSubdirectory().FullName + "/", "", "250", "1250");
-      List<GhostFrameData> frames = Read(file, out GhostMetaData meta);
-      List<GhostFrameData> src = m_data.Ghosts[1].GhostFrames;
-      Assert.Equal(new[] { 0, 50, 150, 250, 350, 450, 550, 650, 750, 850, 950, 1000 }, frames.Select(f => f.Time));
-      Assert.Equal((src[2].PosX + src[3].PosX) / 2, frames[0].PosX, 4);
-      Assert.Equal((src[12].PosX + src[13].PosX) / 2, frames[11].PosX, 4);
-      Assert.Equal(src.Skip(3).Take(10).Select(f => f.PosX), frames.Skip(1).Take(10).Select(f => f.PosX));
-      Assert.Equal(("GhostTwo", 1002L, "1001,1003"), (meta.GamerTag, meta.SSID, string.Join(",", meta.CompetitorSSIDs)));
    }
 
    [Fact]

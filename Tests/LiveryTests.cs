@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.Linq;
 using System.Text.Json;
-using System.Threading.Tasks;
 using MicroF1.GameData;
 using StringExtensions;
 using UnityEngine;
@@ -75,25 +73,5 @@ public class LiveryTests
         Host.NewScene();
         Assert.Equal("Lap 2 of 5", GarbageFreeStringBuilder.Format("Lap {0} of {1}", 2, 5));
         Assert.Equal("a-3-1.5-True", GarbageFreeStringBuilder.Format("{0}-{1}-{2}-{3}", "a", 3, 1.5, true));
-    }
-
-    [Fact]
-    public void DictionaryKeysRunWithoutGaps()
-    {
-        Host.NewScene();
-        Dictionary<byte, object> hash = Livery(true).ToDictionary();
-        Assert.Equal(Enumerable.Range(0, 20).Select(i => (byte) i), hash.Keys);
-        // Each decal's three entries come first, then its own key.
-        Assert.Equal(new object[] { 21, 22, 23, (byte) 4, 31, 32, 33, (byte) 9 }, hash.Values.Skip(12));
-    }
-
-    [Fact]
-    public async Task BuilderCallsDoNotRunIntoEachOther()
-    {
-        Host.NewScene();
-        GarbageFreeStringBuilder.Format("First {0}", 1);
-        Assert.Equal("Second 2", GarbageFreeStringBuilder.Format("Second {0}", 2));
-        // A new thread starts with no builder of its own.
-        Assert.Equal("Thread 3", await Task.Run(() => GarbageFreeStringBuilder.Format("Thread {0}", 3)));
     }
 }

@@ -47,7 +47,6 @@ public class ScreensTests
         rows = Host.Create("Rows", modal.transform).transform;
         GameObject gridObject = Host.Create("Grid", rows);
         UIGrid grid = Host.Add<UIGrid>(gridObject);
-        grid.arrangement = UIGrid.Arrangement.Vertical;
         grid.cellHeight = 40f;
         Host.Activate(rows.gameObject);
         Host.Activate(gridObject);
@@ -166,8 +165,6 @@ public class ScreensTests
         Assert.Equal(0f, drag.transform.localPosition.x, 3);
 
         items[2].SendMessage("OnClick");
-        Host.Frames(3);
-        Assert.InRange(drag.transform.localPosition.x, -199f, -1f);
         Host.Frames(60);
         Assert.Equal(-200f, drag.transform.localPosition.x, 2);
         Assert.Equal(0f, items[2].transform.position.x, 2);

@@ -1,16 +1,8 @@
-// Stands in for NGUI's UIGrid: lays its active children out one cell apart, in child order.
+// Stands in for NGUI's UIGrid: lays its active children out in a column, one cell apart, in child order.
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-    public enum Arrangement
-    {
-        Horizontal,
-        Vertical,
-    }
-
-    public Arrangement arrangement = Arrangement.Horizontal;
-    public float cellWidth = 200f;
     public float cellHeight = 200f;
     public bool repositionNow = false;
 
@@ -32,8 +24,7 @@ public class UIGrid : MonoBehaviour
             if (child.gameObject.activeSelf)
             {
                 float z = child.localPosition.z;
-                child.localPosition = arrangement == Arrangement.Horizontal ?
-                    new Vector3(cellWidth * cell, 0f, z) : new Vector3(0f, -cellHeight * cell, z);
+                child.localPosition = new Vector3(0f, -cellHeight * cell, z);
                 cell++;
             }
         }

@@ -17,9 +17,6 @@ namespace P31
 		static readonly HashSet<string> sm_paid = new HashSet<string>();
 
 		#region Host side
-		/// <summary>The app's package, as the store knows it.</summary>
-		public static string PackageName;
-
 		/// <summary>Forgets the set-up, the catalogue, the owned and the paid SKUs.</summary>
 		public static void Reset()
 		{
@@ -67,7 +64,7 @@ namespace P31
 				Host.Later(() => GoogleIABManager.purchaseFailed(error));
 				return;
 			}
-			var purchase = new GooglePurchase { packageName = PackageName, productId = sku, purchaseToken = Guid.NewGuid().ToString() };
+			var purchase = new GooglePurchase { productId = sku, purchaseToken = Guid.NewGuid().ToString() };
 			sm_owned.Add(purchase);
 			Host.Later(() => GoogleIABManager.purchaseSucceeded(purchase));
 		}

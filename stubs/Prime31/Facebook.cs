@@ -7,8 +7,7 @@ namespace Prime31
 {
 	public enum HTTPVerb
 	{
-		GET,
-		POST
+		GET
 	}
 	
 	public class Facebook

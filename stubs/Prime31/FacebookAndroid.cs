@@ -6,9 +6,6 @@ namespace Prime31
 {
 	public enum FacebookSessionDefaultAudience
 	{
-		None,
-		OnlyMe,
-		Friends,
 		Everyone
 	}
 	

@@ -25,7 +25,6 @@ namespace UnityEngine
         public static void BeginVertical(string style, params GUILayoutOption[] options) { }
         public static void EndVertical() { }
         public static void BeginHorizontal(params GUILayoutOption[] options) { }
-        public static void BeginHorizontal(string style, params GUILayoutOption[] options) { }
         public static void EndHorizontal() { }
         public static void Space(float pixels) { }
         public static void FlexibleSpace() { }
@@ -47,11 +46,6 @@ namespace UnityEngine
         {
             s_texts.Add(text);
             return s_clicks.Remove(text) ? !value : value;
-        }
-
-        public static string TextField(string text, params GUILayoutOption[] options)
-        {
-            return TextField(text, -1, options);
         }
 
         public static string TextField(string text, int maxLength, params GUILayoutOption[] options)

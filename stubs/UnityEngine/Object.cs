@@ -15,12 +15,6 @@ namespace UnityEngine
             set { m_name = value; }
         }
 
-        /// <summary>Clones the object with its children and components; see Host.Clone.</summary>
-        public static Object Instantiate(Object original)
-        {
-            return Host.Clone(original);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Host.Clone(original);
@@ -40,11 +34,6 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target)
         {
         }
-
-        public override string ToString()
-        {
-            return name;
-        }
     }
 
     public sealed class GameObject : Object
@@ -54,21 +43,13 @@ namespace UnityEngine
         internal bool m_isAsset;
         readonly Transform m_transform;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             this.name = name;
             m_transform = new Transform();
             m_transform.m_gameObject = this;
             m_components.Add(m_transform);
             Host.s_objects.Add(this);
-            foreach (Type type in components)
-            {
-                AddComponent(type);
-            }
         }
 
         public Transform transform
@@ -99,11 +80,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return m_components.OfType<T>().FirstOrDefault();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return m_components.FirstOrDefault(type.IsInstanceOfType);
         }
 
         public T AddComponent<T>() where T : Component
@@ -174,16 +150,6 @@ namespace UnityEngine
             set { m_gameObject.name = value; }
         }
 
-        public T GetComponent<T>()
-        {
-            return m_gameObject.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return m_gameObject.GetComponent(type);
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             return m_gameObject.GetComponentsInChildren<T>(includeInactive);
@@ -192,16 +158,6 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             m_gameObject.SendMessage(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            m_gameObject.BroadcastMessage(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            m_gameObject.BroadcastMessage(methodName, null, options);
         }
     }
 

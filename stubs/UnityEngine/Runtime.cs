@@ -18,7 +18,7 @@ namespace UnityEngine
     public static class Debug
     {
         /// <summary>A release build on a device: false, so the scripts' debug-only logging stays off.</summary>
-        public static bool isDebugBuild { get; set; }
+        public static bool isDebugBuild { get; }
 
         public static void Log(object message) { Host.Print(message); }
         public static void LogWarning(object message) { Host.Print("Warning: " + message); }
@@ -28,7 +28,6 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
@@ -120,7 +119,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
         Escape
     }
 
