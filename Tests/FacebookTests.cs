@@ -73,7 +73,7 @@ public class FacebookTests
 		var results = new List<bool>();
 		facebook.OpenFacebookDialog("TITLE", "BODY", "http://game", "http://pic", results.Add);
 		Host.Frame();
-		facebook.PostToFriend("7", "TITLE", "BODY", "", "", results.Add);
+		facebook.PostToFriend("7", "TITLE", "BODY", "http://game", "", results.Add);
 		Host.Frame();
 		facebook.InviteFriends("TITLE", "BODY", results.Add);
 		Host.Frame();
@@ -83,7 +83,7 @@ public class FacebookTests
 		Assert.Equal(new[] { true, true, true, true }, results);
 		Assert.Equal(5, ada.Posts.Count);
 		Assert.Equal(("Ada set a record", "Beat Ada", "http://game"), (ada.Posts[0]["name"], ada.Posts[0]["description"], ada.Posts[0]["link"]));
-		Assert.Equal("7", ada.Posts[1]["to"]);
+		Assert.Equal(("7", "http://game"), (ada.Posts[1]["to"], ada.Posts[1]["link"]));
 		Assert.Equal(("Ada set a record", "Beat Ada"), (ada.Posts[2]["title"], ada.Posts[2]["message"]));
 		Assert.Equal("Beat Ada", ada.Posts[3]["message"]);
 		Assert.Equal("http://game", ada.Posts[4]["link"]);
@@ -92,6 +92,35 @@ public class FacebookTests
 		facebook.OpenFacebookDialog("TITLE", "BODY", null, null, results.Add);
 		Host.Frame();
 		Assert.False(results[4]);
+	}
+
+	[Fact]
+	public void ErrorPayloadsFailThePostAndLogOutOnResume()
+	{
+		FacebookAccount ada = Ada();
+		IxneFen.Facebook.Facebook facebook = Scene(ada);
+		LogIn(facebook);
+		ada.Permissions.Remove("publish_stream");
+		var results = new List<bool>();
+		facebook.PostImageToWall("BODY", new byte[] { 1 }, results.Add);
+		Host.Frame();
+		Assert.Equal(new[] { false }, results);
+
+		ada.Permissions.Clear();
+		Host.SendApplicationMessage("OnApplicationPause", false);
+		Host.Frame();
+		Assert.Equal(FacebookState.Invalid, facebook.State);
+	}
+
+	[Fact]
+	public void DeclinedPublishAndAShareWithNoDialogKeepTheSession()
+	{
+		IxneFen.Facebook.Facebook facebook = Scene(Ada());
+		LogIn(facebook);
+		FacebookManager.reauthorizationFailedEvent(new P31Error("declined"));
+		FacebookManager.shareDialogSucceededEvent(new Dictionary<string, object> { { "postId", "1" } });
+		FacebookManager.shareDialogSucceededEvent(null);
+		Assert.True(facebook.IsLoggedIn);
 	}
 
 	[Fact]

@@ -25,4 +25,9 @@ public class FlurryLogger : MonoBehaviour
 		FlurryPlugin.InitialiseFlurry(m_apiKey, SystemInfo.deviceUniqueIdentifier, 0, null, true);
 		AnalyticsManager.EventLoggers.Add(m_logger);
 	}
+
+	private void OnDestroy()
+	{
+		AnalyticsManager.EventLoggers.Remove(m_logger);
+	}
 }

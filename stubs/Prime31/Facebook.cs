@@ -14,7 +14,8 @@ namespace Prime31
 	{
 		public static readonly Facebook instance = new Facebook();
 		
-		/// <summary>Answers "me" and "me/friends..." decoded as Dictionary and List.</summary>
+		/// <summary>Answers "me" and "me/friends..." decoded as Dictionary and List; an account that
+		/// took back every permission answers with an error payload.</summary>
 		public void graphRequest(string path, HTTPVerb verb, Action<string, object> completion)
 		{
 			Host.Later(() =>
@@ -22,6 +23,8 @@ namespace Prime31
 				FacebookAccount account = FacebookAndroid.Session;
 				if(account == null)
 					completion("No session", null);
+				else if(account.Permissions.Count == 0)
+					completion(null, Error("Error validating access token"));
 				else if(path == "me")
 					completion(null, new Dictionary<string, object> { { "id", account.Id }, { "name", account.Name } });
 				else if(path.StartsWith("me/friends"))
@@ -31,6 +34,7 @@ namespace Prime31
 			});
 		}
 		
+		/// <summary>Keeps the post; without publish_stream it answers with an error payload.</summary>
 		public void post(string path, Dictionary<string, object> parameters, Action<string, object> completion)
 		{
 			Host.Later(() =>
@@ -38,6 +42,8 @@ namespace Prime31
 				FacebookAccount account = FacebookAndroid.Session;
 				if(account == null)
 					completion("No session", null);
+				else if(!account.Permissions.Contains("publish_stream"))
+					completion(null, Error("Requires extended permission: publish_stream"));
 				else
 					completion(null, new Dictionary<string, object> { { "id", account.Keep(parameters) } });
 			});
@@ -46,6 +52,11 @@ namespace Prime31
 		public void postMessageWithLinkAndLinkToImage(string message, string link, string linkName, string linkToImage, string caption, Action<string, object> completion)
 		{
 			post("me/feed", new Dictionary<string, object> { { "message", message }, { "link", link }, { "name", linkName }, { "picture", linkToImage }, { "caption", caption } }, completion);
+		}
+		
+		static Dictionary<string, object> Error(string message)
+		{
+			return new Dictionary<string, object> { { "error", new Dictionary<string, object> { { "message", message } } } };
 		}
 		
 		static object Decoded(FacebookAccount.Friend friend)

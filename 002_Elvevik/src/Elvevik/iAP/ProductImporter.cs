@@ -24,7 +24,7 @@ namespace Elvevik.iAP
             xmlPath =  UnityEngine.Application.dataPath + xmlPath;
             // FileMode.Open throws when the file is missing, so the null return covers only a
             // stream that cannot be read.
-            FileStream fs = new FileStream(xmlPath, FileMode.Open, FileAccess.Read);
+            using FileStream fs = new FileStream(xmlPath, FileMode.Open, FileAccess.Read);
             if (fs.CanRead)
             {
                 return Import(fs);
@@ -48,7 +48,8 @@ namespace Elvevik.iAP
             XmlReaderSettings settings = new XmlReaderSettings();
             // A null resolver stops the reader from loading external DTDs or entities.
             settings.XmlResolver = null;
-            XPathDocument doc = new XPathDocument(XmlReader.Create(strm, settings));
+            using XmlReader reader = XmlReader.Create(strm, settings);
+            XPathDocument doc = new XPathDocument(reader);
             if (doc != null)
             {
                 XPathNavigator nav = doc.CreateNavigator();

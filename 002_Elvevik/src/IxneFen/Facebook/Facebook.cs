@@ -241,13 +241,13 @@ namespace IxneFen.Facebook
 		public void PostToFriend(string facebookFriendID, string titleID, string bodyID, string url, string imgLink, System.Action<bool> resultCallback)
 		{
 			System.Collections.Generic.Dictionary<string, string> feedData = new System.Collections.Generic.Dictionary<string, string>(){
-				{"name", Localization.instance.Get(titleID).Replace("[PLAYER_NAME]", m_name) + Time.deltaTime},
+				{"name", Localization.instance.Get(titleID).Replace("[PLAYER_NAME]", m_name)},
 				{"description", Localization.instance.Get(bodyID).Replace("[PLAYER_NAME]", m_name)},
 				{"to", facebookFriendID}
 			};
 			
 			// Unlike OpenFacebookDialog, url and imgLink must not be null here, or Length throws.
-			if(url.Length > 0) feedData.Add("url", url);
+			if(url.Length > 0) feedData.Add("link", url);
 			if(imgLink.Length > 0) feedData.Add("picture", imgLink);
 			
 			FacebookAndroid.showDialog("stream.publish", feedData);
@@ -279,8 +279,8 @@ namespace IxneFen.Facebook
 				{"message", Localization.instance.Get(messageID).Replace("[PLAYER_NAME]", m_name)}
 				};
 			
-			// Failure is reported to resultCallback only when the transport error is set. An error
-			// payload in the response only logs, and the callback is not called.
+			// A transport error or an error payload in the response is reported to resultCallback
+			// as a failure.
 			Prime31.Facebook.instance.post("me/photos",	parameters, (error, obj) =>{
 				
 				var response = obj as Dictionary<string,object>;
@@ -299,9 +299,9 @@ namespace IxneFen.Facebook
 					if(error != null)
 					{
 						DebugUtils.LogError("Error getting user info! MSG:" + error);
-						if(resultCallback != null)
-							resultCallback(false);
 					}
+					if(resultCallback != null)
+						resultCallback(false);
 				}
 				else
 				{
@@ -314,9 +314,9 @@ namespace IxneFen.Facebook
 		public void PostMessageToWall(string titleID, string bodyID, string url, string imgPath)
 		{
 			Prime31.Facebook.instance.postMessageWithLinkAndLinkToImage(	
-				Localization.instance.Get(titleID).Replace("[PLAYER_NAME]", m_name) + Time.deltaTime, 
+				Localization.instance.Get(titleID).Replace("[PLAYER_NAME]", m_name), 
 				url, 
-				Localization.instance.Get(bodyID).Replace("[PLAYER_NAME]", m_name) + Time.deltaTime, 
+				Localization.instance.Get(bodyID).Replace("[PLAYER_NAME]", m_name), 
 				imgPath, 
 				"A Logo ??",
 				completionHandler
@@ -458,7 +458,11 @@ namespace IxneFen.Facebook
 	
 		private void ReauthorizationFailedEvent(P31Error error)
 		{
-			LoginFailedEvent(error);
+			// A logged-in user who declines the request keeps the session that is still open.
+			if(!IsLoggedIn || !FacebookAndroid.isSessionValid())
+			{
+				LoginFailedEvent(error);
+			}
 		}
 		
 		private void LoginFailedEvent(P31Error error)
@@ -523,7 +527,7 @@ namespace IxneFen.Facebook
 		{
 			if(Debug.isDebugBuild)
 			{
-				Debug.Log("ROBIN::DialogCompletedWithUrlEventANDRIOD" + obj.ToString());
+				Debug.Log("ROBIN::DialogCompletedWithUrlEventANDRIOD" + obj);
 			}
 			
 			if(m_resultCallback != null)
@@ -546,9 +550,8 @@ namespace IxneFen.Facebook
 			
 			if(result == null) 
 			{
-				// m_resultCallback is called without a null check here, unlike the other dialog
-				// handlers.
-				m_resultCallback(false);
+				if(m_resultCallback != null)
+					m_resultCallback(false);
 				return;
 			}
 		
@@ -558,7 +561,8 @@ namespace IxneFen.Facebook
 			}
 			
 			Prime31.Utils.logObject(result);
-			m_resultCallback(true);
+			if(m_resultCallback != null)
+				m_resultCallback(true);
 		}
 		
 		void completionHandler( string error, object result )
