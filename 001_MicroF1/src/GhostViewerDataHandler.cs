@@ -198,7 +198,7 @@ public class GhostViewerDataHandler : MonoBehaviour
       m_trimSaveFolderPath = Application.dataPath + "/Game/Race/GhostRacers/BlobData/";
    }
 
-   private NormalCarData GetNormalPacket(Ghost ghost, int time)
+   private NormalCarData GetNormalPacket(Ghost ghost, int time, bool recordedVelocity = false)
    {
       List<GhostFrameData> ghostFrames = ghost.GhostFrames;
       ghost.Packet.InvalidatePacket();
@@ -242,12 +242,13 @@ public class GhostViewerDataHandler : MonoBehaviour
 
             // Velocity is scaled by the replay speed so anything that extrapolates from it moves
             // at the playback rate. A negative factor reverses the velocity, and a paused clock
-            // sends zero so nothing drifts.
-            if (m_clock.IsRunning == true)
+            // sends zero so nothing drifts. A trim being saved keeps the recorded velocity.
+            if (m_clock.IsRunning == true || recordedVelocity)
             {
-               ghost.CarData.VelX = Lerp(currentFrame.VelX, nextFrame.VelX, t) * m_clock.ClockFactor;
-               ghost.CarData.VelY = Lerp(currentFrame.VelY, nextFrame.VelY, t) * m_clock.ClockFactor;
-               ghost.CarData.VelZ = Lerp(currentFrame.VelZ, nextFrame.VelZ, t) * m_clock.ClockFactor;
+               float factor = recordedVelocity ? 1.0f : m_clock.ClockFactor;
+               ghost.CarData.VelX = Lerp(currentFrame.VelX, nextFrame.VelX, t) * factor;
+               ghost.CarData.VelY = Lerp(currentFrame.VelY, nextFrame.VelY, t) * factor;
+               ghost.CarData.VelZ = Lerp(currentFrame.VelZ, nextFrame.VelZ, t) * factor;
             }
             else
             {
@@ -333,7 +334,7 @@ public class GhostViewerDataHandler : MonoBehaviour
    private void SaveTrimmedGhostData(string Filename)
    {
       // Find the frame at the start of the trim
-      NormalCarData startPacket = GetNormalPacket(m_focussedGhost, m_trimStart);
+      NormalCarData startPacket = GetNormalPacket(m_focussedGhost, m_trimStart, true);
       GhostFrameData startFrame = CreateFrameFromNormalData(m_focussedGhost, startPacket, m_trimStart);
       int ghostIndexStart = 0;
       for (int i = 0; i < m_focussedGhost.GhostFrames.Count - 1; i++)
@@ -348,7 +349,7 @@ public class GhostViewerDataHandler : MonoBehaviour
       }
 
       // Find frame at end of trim
-      NormalCarData endPacket = GetNormalPacket(m_focussedGhost, m_trimEnd);
+      NormalCarData endPacket = GetNormalPacket(m_focussedGhost, m_trimEnd, true);
       GhostFrameData endFrame = CreateFrameFromNormalData(m_focussedGhost, endPacket, m_trimEnd);
       int ghostIndexEnd = 0;
       for (int i = 0; i < m_focussedGhost.GhostFrames.Count - 1; i++)
@@ -398,7 +399,7 @@ public class GhostViewerDataHandler : MonoBehaviour
 
       try
       {
-         IO.StreamWriter writer = new IO.StreamWriter(Filename);
+         using IO.StreamWriter writer = new IO.StreamWriter(Filename);
          // The metadata and the frame list are written back to back on the same stream, so a
          // reader has to take them in that order.
          m_focussedGhost.GhostMetaData.ToStream(writer.BaseStream);
@@ -851,6 +852,15 @@ public class GhostViewerDataHandler : MonoBehaviour
       // This is the dot product of the quaternions. Near -1 they are opposite and the usual slerp
       // divides by almost zero.
       float cosTheta = px * qx + py * qy + pz * qz + pw * qw;
+      // q and -q are the same rotation, so a negative dot product flips q to take the short way.
+      if (cosTheta < 0)
+      {
+         cosTheta = -cosTheta;
+         qx = -qx;
+         qy = -qy;
+         qz = -qz;
+         qw = -qw;
+      }
       if (1 + cosTheta > 0.00001f)
       {
          float k0, k1;
@@ -877,8 +887,7 @@ public class GhostViewerDataHandler : MonoBehaviour
       else
       {
          // For opposite quaternions, the code rotates towards a perpendicular quaternion built
-         // from p, so the result stays well defined. The shortest path is not forced, so a
-         // negative dot product takes the long way round.
+         // from p, so the result stays well defined.
          float k0 = Mathf.Sin((1 - t) * Mathf.PI * 0.5f);
          float k1 = Mathf.Sin(t * Mathf.PI * 0.5f);
 
