@@ -72,10 +72,10 @@ public class ApplicationEventsListener : MonoBehaviour
 		
 		// On the first run nothing is stored, so the start time is saved. Later runs read back the
 		// first saved value.
-		String documentsDirectory = UserProfile.GetString(c_firstSessionKey, sm_startTime.ToString(System.Globalization.CultureInfo.InvariantCulture));
-		UserProfile.SetString(c_firstSessionKey, documentsDirectory);
+		String firstSessionTimeStamp = UserProfile.GetString(c_firstSessionKey, sm_startTime.ToString(System.Globalization.CultureInfo.InvariantCulture));
+		UserProfile.SetString(c_firstSessionKey, firstSessionTimeStamp);
 		
-		sm_initialSesionTimeStamp = DateTime.Parse(documentsDirectory, System.Globalization.CultureInfo.InvariantCulture);
+		sm_initialSesionTimeStamp = DateTime.Parse(firstSessionTimeStamp, System.Globalization.CultureInfo.InvariantCulture);
 		
 		UserProfile.MuteMusicOverride = UNPCommon.IsMusicPlaying();
 	}
@@ -139,9 +139,9 @@ public class ApplicationEventsListener : MonoBehaviour
      private bool FindProtocol()
      {
          // FileInfo.Exists returns false for any path that cannot be resolved.
-         FileInfo testList = new FileInfo(@"cydia://package/com.xsellize.iapfree");
+         FileInfo protocolFile = new FileInfo(@"cydia://package/com.xsellize.iapfree");
 
-         return testList.Exists;
+         return protocolFile.Exists;
      }
 	
 	void OnApplicationPause(bool paused)

@@ -37,13 +37,13 @@ public class CenteredScrollPanel : MonoBehaviour
         m_scrollItems.Clear();
         
         // refresh the list
-        CenteredScrollItem[] componentsInChildren = GetComponentsInChildren<CenteredScrollItem>();
+        CenteredScrollItem[] childItems = GetComponentsInChildren<CenteredScrollItem>();
         // GetComponentsInChildren without arguments skips inactive children, and their handlers
         // are not attached.
-        for (int i = 0; i < componentsInChildren.Length; i++)
+        for (int i = 0; i < childItems.Length; i++)
         {
-            componentsInChildren[i].OnActivated += OnScrollItemActivated;
-            m_scrollItems.Add(componentsInChildren[i]);
+            childItems[i].OnActivated += OnScrollItemActivated;
+            m_scrollItems.Add(childItems[i]);
         }
     }
 
