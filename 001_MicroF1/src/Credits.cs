@@ -141,7 +141,7 @@ public class Credits : MonoBehaviour
             }
 
             // create the section title
-            CreditsSection newTitle = Instantiate(m_titlePrefab) as CreditsSection;
+            CreditsSection newTitle = Instantiate(m_titlePrefab);
             newTitle.gameObject.name = childNameCount.ToString();
             childNameCount++;
 
@@ -157,7 +157,7 @@ public class Credits : MonoBehaviour
             foreach (CreditsLine line in section.Lines)
 			{
                 // create row
-                CreditsRow row = Instantiate(m_creditsRowPrefab) as CreditsRow;
+                CreditsRow row = Instantiate(m_creditsRowPrefab);
                 row.PersonName = line.LeftString;
                 row.JobTitle = line.RightString;
                 row.gameObject.name = childNameCount.ToString();

@@ -198,13 +198,10 @@ public class GhostViewerDataHandler : MonoBehaviour
       m_trimSaveFolderPath = Application.dataPath + "/Game/Race/GhostRacers/BlobData/";
    }
 
-   private NormalCarData GetNormalPacket(Ghost ghost, int time, bool recordedVelocity = false)
+   private NormalCarData GetNormalPacket(Ghost ghost, int clockTime, bool recordedVelocity = false)
    {
       List<GhostFrameData> ghostFrames = ghost.GhostFrames;
       ghost.Packet.InvalidatePacket();
-
-      // Get the first fram for the given time
-      int clockTime = time;
 
       // Find the next available frame, need to count from the start because referring to a frame's time isn't guarenteed
       ghost.CurrentFrame = 0;
@@ -757,7 +754,7 @@ public class GhostViewerDataHandler : MonoBehaviour
       // The indicator is built once per ghost and sits 1 unit above the car pointer.
       if (m_focussedGhost.FocusIndicator == null)
       {
-         GameObject indicatorGO = Instantiate(m_pointPrefab) as GameObject;
+         GameObject indicatorGO = Instantiate(m_pointPrefab);
          indicatorGO.transform.parent = m_focussedGhost.User.CarPointer.transform;
          indicatorGO.transform.localPosition = new Vector3(0.0f, 1.0f, 0.0f);
          m_focussedGhost.FocusIndicator = indicatorGO.GetComponent<MeshRenderer>();
@@ -773,7 +770,7 @@ public class GhostViewerDataHandler : MonoBehaviour
       for (int i = 0; i < m_focussedGhost.GhostFrames.Count; i++)
       {
          GhostFrameData frame = m_focussedGhost.GhostFrames[i];
-         GameObject indicatorGO = Instantiate(m_pointPrefab) as GameObject;
+         GameObject indicatorGO = Instantiate(m_pointPrefab);
          indicatorGO.transform.parent = lineObject.transform;
          indicatorGO.transform.position = new Vector3(frame.PosX, frame.PosY + 0.5f, frame.PosZ);
 

@@ -10,7 +10,7 @@ public class HSMStateMachine
 
     public void EnterState(HSMState state)
     {
-        state.InstantiatedLogicRoot = Object.Instantiate(state.LogicRoot) as GameObject;
+        state.InstantiatedLogicRoot = Object.Instantiate(state.LogicRoot);
         foreach (HSMStateMachineListener listener in Listeners)
         {
             listener.OnStateEnter(state);

@@ -58,17 +58,16 @@ namespace Elvevik.iAP
                 XPathNodeIterator productsIter = nav.Select(expr);
                 foreach (XPathNavigator productNav in productsIter)
                 {
-                    T newPackage = new T();
-                    Store.Product product = newPackage;
+                    T product = new T();
                     
                     // A missing or empty ProductId leaves the identifier null, and the product is
                     // still added with only a warning.
                     product.ProductIdentifier = GetAttributeValue(productNav, "@ProductId");
                     if (product.ProductIdentifier == null) UnityEngine.Debug.LogWarning("ProductID is missing!");
 
-                    HandleGameSpecificXML(newPackage, productNav);
+                    HandleGameSpecificXML(product, productNav);
     
-                    productList.Add(newPackage);
+                    productList.Add(product);
                 }
             }
             return productList;

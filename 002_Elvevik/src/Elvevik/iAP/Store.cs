@@ -186,26 +186,23 @@ namespace Elvevik.iAP
             // Whatever is left was not returned by the store.
             List<Product> registeredProducts = new List<Product>();
             registeredProducts.AddRange(m_products);
-            foreach (var purchase in skus)
+            foreach (var sku in skus)
             {
-                // Local copy so the lambda uses this iteration's SKU.
-                var capture = purchase;
-                
                 Product productObj = registeredProducts.FirstOrDefault(
-                    p => { return p.ProductIdentifier.ToLower() == capture.productId.ToLower(); });
+                    p => { return p.ProductIdentifier.ToLower() == sku.productId.ToLower(); });
 
                 if (productObj != null)
                 {
-                    productObj.Title = capture.title;
-                    productObj.Description = capture.description;
+                    productObj.Title = sku.title;
+                    productObj.Description = sku.description;
                     float productPrice = 0f;
                     // The same string becomes FormattedPrice. A value like "$0.99" does not parse,
                     // so Price is left at 0.
-                    float.TryParse(capture.price, out productPrice);
+                    float.TryParse(sku.price, out productPrice);
                     productObj.Price = productPrice;
-                    productObj.CurrencySymbol = capture.priceCurrencyCode;
-                    productObj.CurrencyCode = capture.priceCurrencyCode;
-                    productObj.FormattedPrice = capture.price;
+                    productObj.CurrencySymbol = sku.priceCurrencyCode;
+                    productObj.CurrencyCode = sku.priceCurrencyCode;
+                    productObj.FormattedPrice = sku.price;
                     
                     registeredProducts.Remove(productObj);
                 }
@@ -401,27 +398,23 @@ namespace Elvevik.iAP
         /// </summary>
         public Product ConvertToBaseProduct<P>(P p) where P : Product
         {
-            Product product = p as Product;
-            return product;
+            return p;
         }
         
         public List<Product> ConvertToBaseProducts<P>(List<P> products) where P : Product
         {
-            List<Product> baseProducts = products.ConvertAll(ConvertToBaseProduct);
-            return baseProducts;
+            return products.ConvertAll(ConvertToBaseProduct);
         }
         
         public P ConvertToDerivedProduct<P>(Product p) where P : Product
         {
         	// Null when p is not a P.
-        	P product = p as P;
-            return product;
+        	return p as P;
         }
         
         public List<P> ConvertToDerivedProducts<P>(List<Product> products) where P : Product
         {
-            List<P> derivedProducts = products.ConvertAll(ConvertToDerivedProduct<P>);
-            return derivedProducts;
+            return products.ConvertAll(ConvertToDerivedProduct<P>);
         }
         
         // comparer method for sorting a list using List<Product>.Sort();

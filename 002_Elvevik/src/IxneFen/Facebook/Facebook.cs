@@ -216,7 +216,7 @@ namespace IxneFen.Facebook
 		{
 			// "[PLAYER_NAME]" is replaced with the cached name. That name is empty until
 			// GetUserInfo has succeeded.
-			System.Collections.Generic.Dictionary<string, string> feedData = new System.Collections.Generic.Dictionary<string, string>(){
+			Dictionary<string, string> feedData = new Dictionary<string, string>(){
 				{"name", Localization.instance.Get(titleID).Replace("[PLAYER_NAME]", m_name)},
 				{"description", Localization.instance.Get(bodyID).Replace("[PLAYER_NAME]", m_name)}};
 			
@@ -240,7 +240,7 @@ namespace IxneFen.Facebook
 		/// <param name='resultCallback'>The callback called when the user has posted the feed, cancelled or an error occured.</param>
 		public void PostToFriend(string facebookFriendID, string titleID, string bodyID, string url, string imgLink, System.Action<bool> resultCallback)
 		{
-			System.Collections.Generic.Dictionary<string, string> feedData = new System.Collections.Generic.Dictionary<string, string>(){
+			Dictionary<string, string> feedData = new Dictionary<string, string>(){
 				{"name", Localization.instance.Get(titleID).Replace("[PLAYER_NAME]", m_name)},
 				{"description", Localization.instance.Get(bodyID).Replace("[PLAYER_NAME]", m_name)},
 				{"to", facebookFriendID}
@@ -262,8 +262,7 @@ namespace IxneFen.Facebook
 		/// <param name='resultCallback'>The callback called when the user has posted the feed, cancelled or an error occured.</param>
 		public void InviteFriends(string titleID, string bodyID, System.Action<bool> resultCallback)
 		{
-			System.Collections.Generic.Dictionary<string, string> feedData;
-			feedData = new System.Collections.Generic.Dictionary<string, string>(){
+			Dictionary<string, string> feedData = new Dictionary<string, string>(){
 				{"title", Localization.instance.Get(titleID).Replace("[PLAYER_NAME]", m_name)},
 				{"message", Localization.instance.Get(bodyID).Replace("[PLAYER_NAME]", m_name)},
 			};
@@ -274,7 +273,7 @@ namespace IxneFen.Facebook
 		
 		public void PostImageToWall(string messageID, byte[] image, System.Action<bool> resultCallback)
 		{
-			var parameters = new System.Collections.Generic.Dictionary<string, object>(){
+			var parameters = new Dictionary<string, object>(){
 				{"picture", image},
 				{"message", Localization.instance.Get(messageID).Replace("[PLAYER_NAME]", m_name)}
 				};
@@ -359,8 +358,7 @@ namespace IxneFen.Facebook
 		bool GetPublishPermissions()
 		{
 			m_publishPermissions = false;
- 			List<object> permissions = null;
-			permissions = FacebookAndroid.getSessionPermissions();
+			List<object> permissions = FacebookAndroid.getSessionPermissions();
 			
 			if (permissions != null) 
 			{
@@ -493,8 +491,7 @@ namespace IxneFen.Facebook
 		
 		private void SessionOpenedEvent()
 		{
-			bool session = false;
-			session = FacebookAndroid.isSessionValid();
+			bool session = FacebookAndroid.isSessionValid();
 			
 			if(session)
 			{
