@@ -1,5 +1,5 @@
 // The start: does Unity's part for MicroF1's scripts. It builds each screen's scene from the game's
-// data in 001_MicroF1/Assets, runs frames, sends the clicks, keys and application messages a
+// data in MicroF1/Assets, runs frames, sends the clicks, keys and application messages a
 // player's device would, and prints what the player would see.
 using System;
 using System.Collections.Generic;
@@ -29,7 +29,7 @@ static class Program
 
     static string AssetsFolder([CallerFilePath] string here = "")
     {
-        return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "001_MicroF1", "Assets"));
+        return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "MicroF1", "Assets"));
     }
 
     static void Section(string title)

@@ -9,7 +9,7 @@ using Xunit;
 
 public class GhostViewerTests
 {
-   static string Assets([CallerFilePath] string f = "") => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(f), "../001_MicroF1/Assets"));
+   static string Assets([CallerFilePath] string f = "") => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(f), "../MicroF1/Assets"));
 
    GhostViewerDataHandler m_data;
    CarCamera m_camera;

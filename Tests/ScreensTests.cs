@@ -14,7 +14,7 @@ public class ScreensTests
 
     static string Asset(string name, [CallerFilePath] string here = "")
     {
-        return Path.Combine(Path.GetDirectoryName(here), "..", "001_MicroF1", "Assets", name);
+        return Path.Combine(Path.GetDirectoryName(here), "..", "MicroF1", "Assets", name);
     }
 
     static UILabel Label(GameObject parent)
